@@ -20,7 +20,7 @@ namespace InstallComponent
         protected void after(object sender, InstallEventArgs e)
         {
             // If the key is missing, nothing runs and no error is raised.
-            RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true);
+            using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
             if (key != null)
             {
                 String temStr = key.GetValue("Path").ToString();
@@ -37,7 +37,7 @@ namespace InstallComponent
 
         protected void afterun(object sender, InstallEventArgs e)
         {
-            RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true);
+            using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
             if (key != null)
             {
                 String temStr = key.GetValue("Path").ToString();
