@@ -14,10 +14,10 @@ namespace InstallComponent
         public MyInstaller()
         {
             InitializeComponent();
-            AfterInstall += new InstallEventHandler(after);
-            AfterUninstall += new InstallEventHandler(afterun);
+            AfterInstall += new InstallEventHandler(MyInstaller_AfterInstall);
+            AfterUninstall += new InstallEventHandler(MyInstaller_AfterUninstall);
         }
-        protected void after(object sender, InstallEventArgs e)
+        protected void MyInstaller_AfterInstall(object sender, InstallEventArgs e)
         {
             // If the key is missing, nothing runs and no error is raised.
             using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
@@ -35,7 +35,7 @@ namespace InstallComponent
             }
         }
 
-        protected void afterun(object sender, InstallEventArgs e)
+        protected void MyInstaller_AfterUninstall(object sender, InstallEventArgs e)
         {
             using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
             if (key != null)
