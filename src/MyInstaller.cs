@@ -23,15 +23,15 @@ namespace InstallComponent
             using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
             if (key != null)
             {
-                String temStr = key.GetValue("Path").ToString();
+                String path = key.GetValue("Path").ToString();
 
                 // The name is appended with no separator, so the stored Path must already end in a
                 // backslash to reach the script inside that folder.
-                temStr += "控件注册.bat";
+                path += "控件注册.bat";
 
                 // Process.Start does not wait, so the install finishes without the script's
                 // result.
-                System.Diagnostics.Process.Start(temStr);
+                Process.Start(path);
             }
         }
 
@@ -40,9 +40,7 @@ namespace InstallComponent
             using (RegistryKey key = Registry.ClassesRoot.OpenSubKey("StudyHyzw", true))
             if (key != null)
             {
-                String temStr = key.GetValue("Path").ToString();
-
-                DeleteFolder(temStr);
+                DeleteFolder(key.GetValue("Path").ToString());
             }
         }
 
